@@ -1,0 +1,2 @@
+param([switch]$NoElevate)
+throw 'Hỏng'
